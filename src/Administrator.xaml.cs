@@ -37,7 +37,7 @@ namespace FMSConfig
         private readonly Endpoints endpoint;
 
         private const string CONFIG_FILE = @"json\fms.json";
-        private Config config;
+        private FMSLib.Models.Config config;
 
         private readonly ApiClient apiClient;
 
@@ -56,7 +56,7 @@ namespace FMSConfig
 
             // Defaults used when the configuration file is missing or unreadable, so saving a
             // vessel still has a config to write into.
-            config = new Config
+            config = new FMSLib.Models.Config
             {
                 Bindings = new List<ConfiguredBinding>(),
                 VesselId = 0
@@ -73,7 +73,7 @@ namespace FMSConfig
             var configFileText = "";
             try {
                 configFileText = File.ReadAllText(CONFIG_FILE);
-                config = JsonConvert.DeserializeObject<Config>(configFileText);
+                config = JsonConvert.DeserializeObject<FMSLib.Models.Config>(configFileText);
             } catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);

@@ -27,7 +27,6 @@ using System.Text.RegularExpressions;
 using FMSConfig.Services;
 using FMSLib;
 using Syncfusion.Windows.Tools;
-using FMSLib.Tasks;
 using IO = System.IO;
 using System.Windows.Threading;
 
@@ -212,9 +211,9 @@ namespace FMSConfig
                 this.editPropertyControls.Visibility = Visibility.Collapsed;
                 this.valueTypeSelector.ItemsSource = new List<FMSLib.Bindings.ValueType>()
                 {
-                  FMSLib.Bindings.ValueType.UInt16,
-                  FMSLib.Bindings.ValueType.Double,
-                  FMSLib.Bindings.ValueType.String
+                  FMSLib.Bindings.ValueType.NUMBER,
+                  FMSLib.Bindings.ValueType.GEO_LOCATION,
+                  FMSLib.Bindings.ValueType.STRING
 
                 };
 
@@ -356,7 +355,7 @@ namespace FMSConfig
             this.TreeItems = new ObservableCollection<BindingTreeViewModel>(
                 this.bindings
                     .OrderBy(x => x.Namespace)
-                    .GroupBy(x => x.Namespace, 
+                    .GroupBy(x => x.Namespace).Select(
                       (x) => new BindingTreeViewModel {
                         Name = x.Key,
                         Attribute = this.GetRootAttributeName(x.First()),
@@ -411,10 +410,10 @@ namespace FMSConfig
             {
                 ConfiguredBinding val = new ConfiguredBinding()
                 {
-                    BindingType = BindingType.Analog,
+                    BindingType = BindingType.ON_CHANGE,
                     Class = this.platformSelector.Text,
                     DataTagName = "New_Channel_Value",
-                    ValueType = FMSLib.Bindings.ValueType.Double,
+                    ValueType = FMSLib.Bindings.ValueType.NUMBER,
                     Namespace = this.platformSelector.Text
                 };
                 this.bindingDefinitions.Add(val);
@@ -474,12 +473,12 @@ namespace FMSConfig
             {
                 switch (valueType)
                 {
-                    case FMSLib.Bindings.ValueType.Double:
-                        return BindingType.Analog;
-                    case FMSLib.Bindings.ValueType.UInt16:
-                        return BindingType.Discrete;
-                    case FMSLib.Bindings.ValueType.String:
-                        return BindingType.VolatileTag;
+                    case FMSLib.Bindings.ValueType.NUMBER:
+                        return BindingType.ON_CHANGE;
+                    case FMSLib.Bindings.ValueType.GEO_LOCATION:
+                        return BindingType.GEO_LOCATION;
+                    case FMSLib.Bindings.ValueType.STRING:
+                        return BindingType.STATIC;
                     default:
                         // Only the three value types offered in valueTypeSelector are mapped, and
                         // any other value throws.
@@ -793,11 +792,11 @@ namespace FMSConfig
 
                 // The chosen mode applies to every selected item, not only the item the dialog was
                 // shown for.
-                if (result == true && popup.selectedDeleteMode != DeleteMode.CANCEL) {
+                if (result == true && popup.selectedDeleteMode != DeleteMode.NONE) {
                     if (popup.selectedDeleteMode == DeleteMode.LOCAL) {
                         this.DeleteLocalTag();
                     }
-                    if (popup.selectedDeleteMode == DeleteMode.SERVER)
+                    if (popup.selectedDeleteMode == DeleteMode.ONLINE)
                     {
                         this.DeleteOnlineTag();
                     }

@@ -1,4 +1,3 @@
-using FMSLib.Strings;
 using System.Windows;
 using FMSLib.Models;
 

@@ -112,17 +112,17 @@ namespace FMSConfig.Config
                                     {
                                         {
                                             var setting = relatedSettings.Where(s => (s as BindingSettingsUserControl).GetSettingKey() == "Unit").FirstOrDefault();
-                                            if (setting != null) ((setting as BindingSettingsUserControl).SetSettingValue(reader["EngUnits"].ToString()));
+                                            if (setting != null) (setting as BindingSettingsUserControl).SetSettingValue(reader["EngUnits"].ToString());
                                         }
 
                                         {
                                             var setting = relatedSettings.Where(s => (s as BindingSettingsUserControl).GetSettingKey() == "Min").FirstOrDefault();
-                                            if (setting != null) ((setting as BindingSettingsUserControl).SetSettingValue(reader["EnginLow"].ToString()));
+                                            if (setting != null) (setting as BindingSettingsUserControl).SetSettingValue(reader["EnginLow"].ToString());
                                         }
 
                                         {
                                             var setting = relatedSettings.Where(s => (s as BindingSettingsUserControl).GetSettingKey() == "Max").FirstOrDefault();
-                                            if (setting != null) ((setting as BindingSettingsUserControl).SetSettingValue(reader["EnginHig"].ToString()));
+                                            if (setting != null) (setting as BindingSettingsUserControl).SetSettingValue(reader["EnginHig"].ToString());
                                         }
 
                                         {

@@ -1,0 +1,9 @@
+using System.Net;
+
+namespace CloudApiClient.Http
+{
+    public class ResponseInfo
+    {
+        public HttpStatusCode StatusCode { get; set; }
+    }
+}
