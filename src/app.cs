@@ -21,6 +21,8 @@ namespace FMSConfig
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            // Logging is set up from the log4net section of the application's config file.
+            XmlConfigurator.Configure();
             // The banner marks each launch so separate sessions can be told apart in the log file.
             log.Info("        =============  Start Application  =============        ");
             base.OnStartup(e);
