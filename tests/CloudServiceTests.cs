@@ -102,7 +102,7 @@ namespace FMSConfig.Tests
 
         private Config VesselConfig(int vesselId, params string[] dataTagNames)
         {
-            GetVessels(JsonConvert.DeserializeObject<LoginResponse>(Login("operator", "operator123").Item2).Token);
+            headers["Authorization"] = "Bearer " + JsonConvert.DeserializeObject<LoginResponse>(Login("operator", "operator123").Item2).Token;
             var response = webClient.Get(endpoint.GetVesselTokenUrl + "?vesselId=" + vesselId, headers);
             return new Config
             {

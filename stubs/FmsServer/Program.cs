@@ -47,9 +47,10 @@ app.MapPost("/api/account/login", (LoginRequest login) =>
 
 app.MapPost("/api/account/verify-otp", (OTPConfirmRequest confirm, HttpRequest request) =>
 {
+    string preToken = Bearer(request);
     lock (state)
     {
-        if (!pendingCodes.TryGetValue(Bearer(request), out var pending) || pending.Username != confirm.Username)
+        if (!pendingCodes.TryGetValue(preToken, out var pending) || pending.Username != confirm.Username)
         {
             return Empty(401);
         }
@@ -57,7 +58,7 @@ app.MapPost("/api/account/verify-otp", (OTPConfirmRequest confirm, HttpRequest r
         {
             return Errors(400, "Wrong one-time code.");
         }
-        pendingCodes.Remove(Bearer(request));
+        pendingCodes.Remove(preToken);
         string token = NewToken();
         userTokens[token] = pending.Username;
         return Results.Json(new { Token = token });
