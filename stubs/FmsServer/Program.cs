@@ -22,6 +22,7 @@ IResult Errors(int status, string message) => Results.Json(new { Error = new[] {
 IResult Empty(int status) => Results.Json(new { }, statusCode: status);
 string NewToken() => Convert.ToHexString(RandomNumberGenerator.GetBytes(16));
 string Bearer(HttpRequest request) => request.Headers.Authorization.ToString().Replace("Bearer ", "");
+bool IsVesselToken(HttpRequest request, int vesselId) => vesselTokens.TryGetValue(Bearer(request), out int tokenVessel) && tokenVessel == vesselId;
 
 app.MapPost("/api/account/login", (LoginRequest login) =>
 {
@@ -95,10 +96,11 @@ app.MapPost("/api/tags/upload", (Upload upload, HttpRequest request) =>
 {
     lock (state)
     {
-        if (!vesselTokens.TryGetValue(Bearer(request), out int vesselId) || vesselId != upload.VesselId)
+        if (!IsVesselToken(request, upload.VesselId))
         {
             return Empty(401);
         }
+        int vesselId = upload.VesselId;
         var tags = new Dictionary<string, JsonElement>();
         foreach (var binding in upload.Bindings ?? new List<JsonElement>())
         {
@@ -114,15 +116,15 @@ app.MapGet("/api/tags/delete", (string dataTagName, int VesselId, HttpRequest re
 {
     lock (state)
     {
-        if (!vesselTokens.TryGetValue(Bearer(request), out int vesselId) || vesselId != VesselId)
+        if (!IsVesselToken(request, VesselId))
         {
             return Empty(401);
         }
-        if (!vesselTags.TryGetValue(vesselId, out var tags) || !tags.Remove(dataTagName))
+        if (!vesselTags.TryGetValue(VesselId, out var tags) || !tags.Remove(dataTagName))
         {
-            return Errors(404, $"Vessel {vesselId} holds no tag {dataTagName}.");
+            return Errors(404, $"Vessel {VesselId} holds no tag {dataTagName}.");
         }
-        Console.WriteLine($"Vessel {vesselId} deleted tag {dataTagName}");
+        Console.WriteLine($"Vessel {VesselId} deleted tag {dataTagName}");
         return Empty(200);
     }
 });
