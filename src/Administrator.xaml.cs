@@ -232,22 +232,29 @@ namespace FMSConfig
             row.Foreground = SELECTED_ROW_COLOR;
 
             // The highlight is moved before the request, so it changes even if fetching the token
-            // fails.
-            var getVesselTokenResponse = webClient.Get($"{endpoint.GetVesselTokenUrl}?vesselId={vessel.Id.ToString()}",headers);
-
-            if (getVesselTokenResponse.Item1.StatusCode.ToString() == "OK")
+            // fails. A request that fails, or an error body that can't be read, shows its message.
+            try
             {
-                var loginResponse =  JsonConvert.DeserializeObject<LoginResponse>(getVesselTokenResponse.Item2);
+                var getVesselTokenResponse = webClient.Get($"{endpoint.GetVesselTokenUrl}?vesselId={vessel.Id.ToString()}",headers);
 
-                // Id, name and token are stored together so the saved file reports as the chosen
-                // vessel.
-                config.VesselId = vessel.Id;
-                config.VesselName = vessel.Name;
-                config.Token = loginResponse.Token;
-                BindingHelper.SaveBindingsToFile(config, apiClient, CONFIG_FILE, false);
-                MessageBox.Show($"Set {vessel.Name} vessel successfully!");
+                if (getVesselTokenResponse.Item1.StatusCode.ToString() == "OK")
+                {
+                    var loginResponse =  JsonConvert.DeserializeObject<LoginResponse>(getVesselTokenResponse.Item2);
+
+                    // Id, name and token are stored together so the saved file reports as the chosen
+                    // vessel.
+                    config.VesselId = vessel.Id;
+                    config.VesselName = vessel.Name;
+                    config.Token = loginResponse.Token;
+                    BindingHelper.SaveBindingsToFile(config, apiClient, CONFIG_FILE, false);
+                    MessageBox.Show($"Set {vessel.Name} vessel successfully!");
+                }
+                else ShowErrors(getVesselTokenResponse);
             }
-            else ShowErrors(getVesselTokenResponse);
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
     }

@@ -50,7 +50,7 @@ namespace FMSConfig
         private const string CONFIG_FILE = @"json\fms.json";
         private const string TEMPLATE_FILE = @"json\platforms.json";
         private const string PREFIX_FILE = @"json\prefix.json";
-        private TreeObjectCollection CopiedItems;
+        private TreeObjectCollection CopiedItems = new TreeObjectCollection();
         
 
         private string _VesselName;
@@ -85,8 +85,7 @@ namespace FMSConfig
         }
         private void OnPasted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            // CopiedItems is null until the first copy, so pasting before any copy throws here and
-            // is not caught.
+            // CopiedItems starts empty, so pasting before any copy adds nothing.
             foreach (BindingTreeViewModel copiedItem in this.CopiedItems)
             {
                 try
@@ -181,13 +180,22 @@ namespace FMSConfig
 
             foreach (BindingTreeViewModel item in this.bindingsTree.SelectedItems)
             {
-               // The settings are captured at copy time from the live bindings, so later edits to
-               // the source tag do not reach the paste. Root nodes match no tag and get null
-               // settings.
+               // The settings are captured at copy time from the live bindings, as copies of their
+               // own, so later edits to the source tag do not reach the paste. A component's tags
+               // are captured with it. Root nodes match no tag and get null settings.
                var settings = bindings.Where(w => w.DataTagName == item.Attribute)
-                    .Select(s => s.Settings)
+                    .Select(s => new Dictionary<string, string>(s.Settings))
                     .FirstOrDefault();
                 item.settings = settings;
+                if (item.Children != null)
+                {
+                    foreach (BindingTreeViewModel child in item.Children)
+                    {
+                        child.settings = bindings.Where(w => w.DataTagName == child.Attribute)
+                            .Select(s => new Dictionary<string, string>(s.Settings))
+                            .FirstOrDefault();
+                    }
+                }
                 this.CopiedItems.Add(item);
             }
         }
@@ -260,12 +268,12 @@ namespace FMSConfig
             {
                
                 // Deletion stops at the first non-empty parent. Items earlier in the selection are
-                // already removed, and the tree is not reloaded on this path.
+                // already removed, and the tree is reloaded below.
                 if (item.Children != null && item.Children.Count() != 0)
                 {
                     msg = "Error. Parent tag is not empty.";
                     System.Windows.MessageBox.Show(msg);
-                    return;
+                    break;
                 }
 
                 try
@@ -292,7 +300,7 @@ namespace FMSConfig
                 if (item.Children != null && item.Children.Count() != 0)
                 {
                     System.Windows.MessageBox.Show("Error: Parent tag is not empty. Delete all children first.");
-                    return;
+                    break;
                 }
 
                 try
@@ -524,7 +532,16 @@ namespace FMSConfig
                 // The current document is cleared before loading, so opening or importing replaces
                 // the tags and never merges them.
                 this.NewDoc();
-                this.BindingManager.LoadBindingsFromFile(openfile.FileName, isImportTags);
+                try
+                {
+                    this.BindingManager.LoadBindingsFromFile(openfile.FileName, isImportTags);
+                }
+                catch (Exception ex)
+                {
+                    // A file that is not a tag document, e.g. json\platforms.json, leaves an empty one.
+                    System.Windows.MessageBox.Show("JSON File error: " + openfile.FileName);
+                    log.Error(ex.Message);
+                }
                 this.VesselName = this.BindingManager.config.VesselName;
                 this.ReloadTree();
             }
@@ -570,7 +587,7 @@ namespace FMSConfig
                 this.ReloadTree();
 
                 //Save new node to JSON template config file for future usage
-                if (!this.bindingDefinitions.Any(b => b.DataTagName == this.newProperyNameTextBox.Text))
+                if (!this.bindingDefinitions.Any(b => b.DataTagName == this.newProperyNameTextBox.Text && b.Class == ((BindingTreeViewModel)this.bindingsTree.SelectedItem).Attribute))
                 {
                     this.bindingDefinitions.Add(new ConfiguredBinding
                     {
@@ -598,6 +615,12 @@ namespace FMSConfig
 
         private void savePrefix() {
 
+            // Prefixes are loaded only once a component type is picked; load them first, so a save
+            // before that writes the stored prefixes back and never a null list.
+            if (this.bindingPrefixs == null)
+            {
+                this.LoadPlatformType();
+            }
             string json = JsonConvert.SerializeObject(this.bindingPrefixs, Newtonsoft.Json.Formatting.Indented,
             new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
             System.IO.File.WriteAllText(ConfigTab.PREFIX_FILE, json);
@@ -873,8 +896,8 @@ namespace FMSConfig
                 return;
             }
 
-            // The prefix list is saved before the upload, and savePrefix throws if no prefixes
-            // were ever loaded or added.
+            // The prefix list is saved before the upload; savePrefix loads it first if no
+            // component type was picked yet.
             this.savePrefix();
 
             int result = this.BindingManager.SaveBindingsToFile(CONFIG_FILE); 

@@ -101,6 +101,11 @@ namespace FMSConfig.Tests
             Assert.Equal(new object[] { 7, "Seven", "t7" }, new object[] { manager.GetVesselId(), manager.config.VesselName, manager.GetTokenString() });
             Assert.Same(live, manager.GetBindings());
             Assert.Equal(new[] { "engine.E1.Speed", "engine.E1.Load" }, Names(manager));
+
+            string empty = Path.Combine(folder, "empty.json");
+            File.WriteAllText(empty, "null");
+            Assert.Throws<InvalidDataException>(() => manager.LoadBindingsFromFile(empty));
+            Assert.Equal("Seven", manager.config.VesselName);
         }
 
         [Fact]

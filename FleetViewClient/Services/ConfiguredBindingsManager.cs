@@ -57,11 +57,12 @@ namespace FleetViewClient.Services
 
         /// <summary>
         /// Open takes the whole file: vessel, token and tags. Import takes the tags only, and the
-        /// vessel and token in force stay.
+        /// vessel and token in force stay. A file that holds no tag document throws and changes nothing.
         /// </summary>
         public void LoadBindingsFromFile(string file, bool isImportTags = false)
         {
-            Config loaded = JsonConvert.DeserializeObject<Config>(File.ReadAllText(file));
+            Config loaded = JsonConvert.DeserializeObject<Config>(File.ReadAllText(file))
+                ?? throw new InvalidDataException(file + " holds no tag document.");
             if (!isImportTags)
             {
                 config = loaded;

@@ -27,14 +27,14 @@ namespace FMSConfig.Config
         }
 
         /// <summary>
-        /// Finds the enclosing SettingsPanel by walking a fixed chain of parents. Any change to
-        /// that layout breaks this cast chain.
+        /// Finds the enclosing SettingsPanel by walking a fixed chain of parents. Off that layout,
+        /// or once the control is taken out of its panel, no panel is found.
         /// </summary>
         protected override void OnVisualParentChanged(DependencyObject oldParent)
         {
             base.OnVisualParentChanged(oldParent);
 
-            this.settingsPanel = (((this.Parent as StackPanel).Parent as StackPanel).Parent as Grid).Parent as SettingsPanel;
+            this.settingsPanel = (((this.Parent as StackPanel)?.Parent as StackPanel)?.Parent as Grid)?.Parent as SettingsPanel;
         }
 
         /// <summary>
@@ -96,8 +96,8 @@ namespace FMSConfig.Config
 
                         string queryString = "SELECT * FROM Channels WHERE Number=?";
                         using (OleDbConnection connection = new OleDbConnection(connectionString))
+                        using (OleDbCommand command = new OleDbCommand(queryString, connection))
                         {
-                            OleDbCommand command = new OleDbCommand(queryString, connection);
                             // The channel number goes in as a parameter. OLE DB matches parameters
                             // by position, so the name is for reading only.
                             command.Parameters.AddWithValue("@Number", inputChannel);

@@ -95,9 +95,9 @@ namespace FMSConfig.Config
 		{
 			if (System.Windows.MessageBox.Show("Do you want to change configuration to this vessel? (this action cannot be undo", "Confirm", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
 			{
-				// Settings are cleared before validation, so a rejected Timeout leaves the binding
-				// with only the keys already copied and nothing is saved.
-				activeBinding.Settings.Clear();
+				// Settings are gathered apart and replace the binding's only after every value
+				// passes, so a rejected Timeout leaves the binding as it was and nothing is saved.
+				var settings = new Dictionary<string, string>();
 				foreach (BindingSettingsUserControl setting in activeSettings)
 				{
 					string settingKey = setting.GetSettingKey();
@@ -105,19 +105,17 @@ namespace FMSConfig.Config
 					if (settingKey == "Timeout")
 					{
 						double timeOut;
-						// A Timeout that does not parse is stored unchecked; only parsed values
-						// below 1 are rejected, e.g. "0.5".
-						if (double.TryParse(settingValue, out timeOut))
+						// A Timeout that does not parse (the control gives "" then) is rejected, and
+						// so are parsed values below 1, e.g. "0.5".
+						if (!double.TryParse(settingValue, out timeOut) || timeOut < 1)
 						{
-							if (timeOut < 1)
-							{
-								System.Windows.MessageBox.Show("Timeout of " + activeBinding.DataTagName + " must not be less than 1");
-								return;
-							}
+							System.Windows.MessageBox.Show("Timeout of " + activeBinding.DataTagName + " must not be less than 1");
+							return;
 						}
 					}
-					activeBinding.Settings[settingKey] = settingValue;
+					settings[settingKey] = settingValue;
 				}
+				activeBinding.Settings = settings;
 				// Writes every binding to the JSON file after each confirmed save.
 				bindingsManager.SaveBindingsToFile(CONFIG_FILE, true);
 			}
