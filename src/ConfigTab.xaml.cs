@@ -26,7 +26,6 @@ using FleetViewClient.Models;
 using System.Text.RegularExpressions;
 using FMSConfig.Services;
 using FMSLib;
-using Syncfusion.Windows.Tools;
 using IO = System.IO;
 using System.Windows.Threading;
 

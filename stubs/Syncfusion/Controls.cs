@@ -3,7 +3,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
-using Syncfusion.Windows.Tools;
 
 [assembly: XmlnsDefinition("http://schemas.syncfusion.com/wpf", "Syncfusion.Windows.Tools.Controls")]
 
@@ -66,6 +65,10 @@ namespace Syncfusion.Windows.Tools.Controls
         }
     }
 
+    public class TreeObjectCollection : System.Collections.ObjectModel.ObservableCollection<object>
+    {
+    }
+
     /// <summary>
     /// The item container at every level of a TreeViewAdv. A right-click selects the item, so a
     /// context menu acts on it.
@@ -89,13 +92,6 @@ namespace Syncfusion.Windows.Tools.Controls
         {
             return item is TreeViewItemAdv;
         }
-    }
-}
-
-namespace Syncfusion.Windows.Tools
-{
-    public class TreeObjectCollection : System.Collections.ObjectModel.Collection<object>
-    {
     }
 }
 
