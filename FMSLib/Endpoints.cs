@@ -18,7 +18,7 @@ namespace FMSLib
         }
 
         public string LoginUrl { get { return serverUrl + "api/account/login"; } }
-        public string VerifyOTPlUrl { get { return serverUrl + "api/account/verify-otp"; } }
+        public string VerifyOTPUrl { get { return serverUrl + "api/account/verify-otp"; } }
         public string GetAllVesselUrl { get { return serverUrl + "api/vessels"; } }
         public string GetVesselTokenUrl { get { return serverUrl + "api/vessels/token"; } }
         public string DeleteTagUrl { get { return serverUrl + "api/tags/delete"; } }

@@ -134,7 +134,7 @@ namespace FMSConfig.Tests
             string code = server.WaitForLine(from, "One-time code for admin").Split(' ').Last();
 
             var confirm = new OTPConfirmRequest { OTP = code, Username = "admin", Password = "admin123" };
-            var response = webClient.Post(endpoint.VerifyOTPlUrl, JsonConvert.SerializeObject(confirm), headers);
+            var response = webClient.Post(endpoint.VerifyOTPUrl, JsonConvert.SerializeObject(confirm), headers);
 
             Assert.Equal(HttpStatusCode.OK, response.Item1.StatusCode);
             Assert.Equal(HttpStatusCode.OK, GetVessels(JsonConvert.DeserializeObject<LoginResponse>(response.Item2).Token).Item1.StatusCode);

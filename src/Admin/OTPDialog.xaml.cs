@@ -64,7 +64,7 @@ namespace FMSConfig.Admin
 			string payload = JsonConvert.SerializeObject(request);
 
 
-			Tuple<ResponseInfo, string> response = webClient.Post(endpoint.VerifyOTPlUrl, payload, headers);
+			Tuple<ResponseInfo, string> response = webClient.Post(endpoint.VerifyOTPUrl, payload, headers);
 			// Compares the status name as text, so only a status of exactly "OK" counts as
 			// success.
 			if (response.Item1.StatusCode.ToString() == "OK")
