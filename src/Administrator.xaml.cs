@@ -235,7 +235,7 @@ namespace FMSConfig
             // fails. A request that fails, or an error body that can't be read, shows its message.
             try
             {
-                var getVesselTokenResponse = webClient.Get($"{endpoint.GetVesselTokenUrl}?vesselId={vessel.Id.ToString()}",headers);
+                var getVesselTokenResponse = webClient.Get($"{endpoint.GetVesselTokenUrl}?vesselId={vessel.Id}",headers);
 
                 if (getVesselTokenResponse.Item1.StatusCode.ToString() == "OK")
                 {

@@ -67,13 +67,13 @@ namespace FMSConfig
             this.bindingsTree.SelectedItemChanged += new RoutedPropertyChangedEventHandler<object>(this.PlatformsBox_SelectedItemChanged);
             this.bindingsTree.KeyDown += new System.Windows.Input.KeyEventHandler(this.OnKeyDown);
             this.settingsFactory = new SettingsControlFactory(this.BindingManager);
-            RoutedCommand myCopy = new RoutedCommand();
-            myCopy.InputGestures.Add(new KeyGesture(Key.C, ModifierKeys.Control));
-            this.bindingsTree.CommandBindings.Add(new System.Windows.Input.CommandBinding(myCopy, this.OnCopied));
+            RoutedCommand command = new RoutedCommand();
+            command.InputGestures.Add(new KeyGesture(Key.C, ModifierKeys.Control));
+            this.bindingsTree.CommandBindings.Add(new System.Windows.Input.CommandBinding(command, this.OnCopied));
 
-            myCopy = new RoutedCommand();
-            myCopy.InputGestures.Add(new KeyGesture(Key.V, ModifierKeys.Control));
-            this.bindingsTree.CommandBindings.Add(new System.Windows.Input.CommandBinding(myCopy, this.OnPasted));
+            command = new RoutedCommand();
+            command.InputGestures.Add(new KeyGesture(Key.V, ModifierKeys.Control));
+            this.bindingsTree.CommandBindings.Add(new System.Windows.Input.CommandBinding(command, this.OnPasted));
             this.bindingDefinitions = new List<ConfiguredBinding>();
 
 
@@ -233,8 +233,7 @@ namespace FMSConfig
                         DataTagName = CREATE_CUSTOM_PROPERTY_NAME }
                 };
                 var existedNames = item.Children.Select(c => c.Name);
-                var x =this.bindingDefinitions.Where(b => b.Class == item.Attribute && !existedNames.Contains(b.DataTagName)).OrderBy(b => b.DataTagName);
-                this.StandardNames.AddRange(x);
+                this.StandardNames.AddRange(this.bindingDefinitions.Where(b => b.Class == item.Attribute && !existedNames.Contains(b.DataTagName)).OrderBy(b => b.DataTagName));
                 this.propertyNameSelector.Items.Refresh();
                 this.propertyNameSelector.SelectedIndex = 0;
 
@@ -438,7 +437,7 @@ namespace FMSConfig
                 val.Namespace = this.namespaceTextBox.Text;
                 // Only the "tank" type stores the prefix text as a "Static Value" setting.
                 // Settings.Add throws if the copied template already holds that key.
-                if (this.platformSelector.Text.ToString() == "tank" && this.comboboxPlatformType.Text.Length>0) {
+                if (this.platformSelector.Text == "tank" && this.comboboxPlatformType.Text.Length>0) {
                     val.Settings.Add("Static Value", this.comboboxPlatformType.Text);
                     }
                 
@@ -459,7 +458,7 @@ namespace FMSConfig
 
                 this.bindingPrefixs.Add(new PrefixPlatform()
                 {
-                    ClassName = this.platformSelector.Text.ToString(),
+                    ClassName = this.platformSelector.Text,
                     PrefixName = this.comboboxPlatformType.Text
                 });
 
@@ -627,12 +626,12 @@ namespace FMSConfig
         }
         private void LoadTemplate()
         {
-            var JSON_STR = "";
-            var text = new List<ConfiguredBinding>();
+            var json = "";
+            var templates = new List<ConfiguredBinding>();
             try
             {
-                JSON_STR = System.IO.File.ReadAllText(ConfigTab.TEMPLATE_FILE);
-                 text = JsonConvert.DeserializeObject<List<ConfiguredBinding>>(JSON_STR);
+                json = System.IO.File.ReadAllText(ConfigTab.TEMPLATE_FILE);
+                 templates = JsonConvert.DeserializeObject<List<ConfiguredBinding>>(json);
             }
             catch (Exception ex)
             {
@@ -642,47 +641,47 @@ namespace FMSConfig
             
             // A missing or unreadable template leaves the list empty, so no component type can be
             // offered.
-            this.bindingDefinitions.AddRange(text);
+            this.bindingDefinitions.AddRange(templates);
 
 
-            var item = this.bindingDefinitions.Select(b => b.Class).Distinct()
+            var classes = this.bindingDefinitions.Select(b => b.Class).Distinct()
                 .OrderBy(b => b)
                 .ToList();
 
-            this.platformSelector.ItemsSource = item;
+            this.platformSelector.ItemsSource = classes;
         }
         private void LoadPlatformType()
         {
 
 
             this.bindingPrefixs = new List<PrefixPlatform>();
-            var JSON_STR = "";
+            var json = "";
             try
             {
-                JSON_STR = System.IO.File.ReadAllText(ConfigTab.PREFIX_FILE);
+                json = System.IO.File.ReadAllText(ConfigTab.PREFIX_FILE);
                 // DeserializeObject can return null for an empty file. That is why bindingPrefixs
                 // is checked again below.
-                this.bindingPrefixs = JsonConvert.DeserializeObject<List<PrefixPlatform>>(JSON_STR);
+                this.bindingPrefixs = JsonConvert.DeserializeObject<List<PrefixPlatform>>(json);
             }
             catch (Exception ex)
             {
                 log.Error(ex.Message);
             }
 
-            var dicPrefixProduct = new List<string>();
+            var prefixNames = new List<string>();
             // The list is cleared first, so a missing or unreadable prefix file leaves no prefixes
             // and never stale ones.
             this.comboboxPlatformType.ItemsSource = new List<string>(0);
             if (this.bindingPrefixs != null)
             {
-                dicPrefixProduct = this.bindingPrefixs.Where(b => b.ClassName == this.platformSelector.Text.ToString())
+                prefixNames = this.bindingPrefixs.Where(b => b.ClassName == this.platformSelector.Text)
                                         .Select(b => b.PrefixName)
                                         .OrderBy(b => b)
                                         .ToList();
 
 
 
-                comboboxPlatformType.ItemsSource = dicPrefixProduct;
+                comboboxPlatformType.ItemsSource = prefixNames;
             }
 
 
@@ -779,10 +778,10 @@ namespace FMSConfig
             }
             else
             {
-                var oo = this.propertyNameSelector.SelectedValue as ConfiguredBinding;
-                this.newProperyNameTextBox.Text = oo.DataTagName;
+                var template = this.propertyNameSelector.SelectedValue as ConfiguredBinding;
+                this.newProperyNameTextBox.Text = template.DataTagName;
                 this.newProperyNameTextBox.Visibility = Visibility.Collapsed;
-                this.valueTypeSelector.SelectedItem = oo.ValueType;
+                this.valueTypeSelector.SelectedItem = template.ValueType;
             }
         }
 
@@ -830,17 +829,17 @@ namespace FMSConfig
         {
            //Force load prefix
             //Load COnning if selected
-            if (this.platformSelector.Text != null && this.platformSelector.Text.ToString() == "conning")
+            if (this.platformSelector.Text != null && this.platformSelector.Text == "conning")
             {
                 this.namespaceTextBox.IsEnabled = false;
                 this.comboboxPlatformType.IsReadOnly = true;
                 this.comboboxPlatformType.Text = "conning";
                 this.namespaceTextBox.Text = "conning";
-                var item = new List<string>() {
+                var prefixes = new List<string>() {
                     "conning"
                 };
 
-                this.comboboxPlatformType.ItemsSource = item;
+                this.comboboxPlatformType.ItemsSource = prefixes;
             }
             else
             {
@@ -850,7 +849,7 @@ namespace FMSConfig
                 this.namespaceTextBox.IsEnabled = true;
                 this.comboboxPlatformType.IsReadOnly = false;
                 this.LoadPlatformType();
-                this.labelAddPlatformName.Content = this.platformSelector.Text.ToString() + " name: ";
+                this.labelAddPlatformName.Content = this.platformSelector.Text + " name: ";
             }
         }
 

@@ -50,10 +50,10 @@ namespace FMSConfig.Config
         /// </summary>
         public override void SetSettingValue(string value)
         {
-            var bindings = LoadFromJsonString(value);
-            foreach (var binding in bindings)
+            var entries = LoadFromJsonString(value);
+            foreach (var entry in entries)
             {
-                this.value.Add(binding);
+                this.value.Add(entry);
             }
         }
 

@@ -149,14 +149,14 @@ namespace FMSConfig.Config
                                             // Color is not in relatedSettings above, so this
                                             // lookup always finds nothing.
                                             var setting = relatedSettings.Where(s => (s as BindingSettingsUserControl).GetSettingKey() == "Color").FirstOrDefault();
-                                            if (setting != null) ((setting as BindingSettingsUserControl)).SetSettingValue("");
+                                            if (setting != null) (setting as BindingSettingsUserControl).SetSettingValue("");
                                         }
 
                                         {
                                             // Rounding has no database column, so it is cleared
                                             // and the operator has to set it again.
                                             var setting = relatedSettings.Where(s => (s as BindingSettingsUserControl).GetSettingKey() == "Decimal Round Digit").FirstOrDefault();
-                                            if (setting != null) ((setting as BindingSettingsUserControl)).SetSettingValue("");
+                                            if (setting != null) (setting as BindingSettingsUserControl).SetSettingValue("");
                                         }
                                     }
                                 }

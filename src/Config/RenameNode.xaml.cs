@@ -81,17 +81,17 @@ namespace FMSConfig.Config
 				if (OldItem.IsParentNode())
 				{
 					// Parent nodes check their namespace as Attribute plus "." plus the new name.
-					string test = OldItem.Attribute + "." + tagName;
-					IsValidName = !BindingsManager.IsExistBindingNamespace(tagName, test, OldItem.Name);
+					string path = OldItem.Attribute + "." + tagName;
+					IsValidName = !BindingsManager.IsExistBindingNamespace(tagName, path, OldItem.Name);
 				}
 				else
 				{
 					// Leaf nodes swap the last dotted segment for the new name, e.g. "a.b.c" with
 					// "x" gives "a.b.x".
-					string[] parent = OldItem.Attribute.Split('.');
-					parent[parent.Length - 1] = tagName;
+					string[] segments = OldItem.Attribute.Split('.');
+					segments[segments.Length - 1] = tagName;
 					IsValidName =
-						 !BindingsManager.IsExistBindingName(string.Join(".", parent), tagName, OldItem.Name);
+						 !BindingsManager.IsExistBindingName(string.Join(".", segments), tagName, OldItem.Name);
 				}
 
 				IsDuplicateNameTbl.Visibility = IsValidName ? Visibility.Collapsed : Visibility.Visible;
